@@ -1003,9 +1003,9 @@ namespace NEO_Converter
 							parts.Shape = GrapeSystems.Core.Parts.Figures.ArcShape.Arc;
 							break;
 					}
-					// Closed is false only for Pie, and only closed shapes receive a fill below.
+					// Closed is false only for Arc, and only closed shapes receive a fill below.
 					// An ArcType outside 0 to 2 leaves the Arc's default Shape.
-					parts.Closed = ( parts.Shape != GrapeSystems.Core.Parts.Figures.ArcShape.Pie );
+					parts.Closed = ( parts.Shape != GrapeSystems.Core.Parts.Figures.ArcShape.Arc );
 
 					// 開始角、終了角
 					parts.StartAngle = CalcArcAngle(objData.ObjRect.RegularPosition, objData.ObjRect.Arcstart );
@@ -1139,9 +1139,9 @@ namespace NEO_Converter
 
 			// 改行コードを0x0Dから0x0D0Aに変更する
 			string replace = "\r\n";
-			string replaceTo = "\n";
-			// Collapsing CRLF to LF first and then expanding every LF keeps existing pairs from
-			// becoming CR CR LF. "a\r\nb\nc" becomes "a\r\nb\r\nc".
+			string replaceTo = "\r";
+			// Collapsing CRLF to CR first and then expanding every CR keeps existing pairs from
+			// becoming CR LF LF. "a\rb\r\nc" becomes "a\r\nb\r\nc".
 			string str = text.Text.Replace(replace, replaceTo);
 			text.Text = str.Replace( replaceTo, replace );
 
