@@ -42,7 +42,7 @@ namespace NEO_Converter
 			// 
 			this.labelCaution.Location = new System.Drawing.Point(17, 15);
 			this.labelCaution.Name = "labelCaution";
-			this.labelCaution.Size = new System.Drawing.Size(420, 150);
+			this.labelCaution.Size = new System.Drawing.Size(420, 80);
 			this.labelCaution.TabIndex = 0;
 			this.labelCaution.Text = "・チェックした文書は、同じ名前で拡張子を「.WPB」に変えて変換先フォルダに保存します。\r\n"
 				+ "・変換先に同じ名前のファイルがある場合は、上書きするかどうかを確認します。\r\n"
@@ -52,7 +52,7 @@ namespace NEO_Converter
 			// buttonClose
 			// 
 			this.buttonClose.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-			this.buttonClose.Location = new System.Drawing.Point(347, 175);
+			this.buttonClose.Location = new System.Drawing.Point(347, 105);
 			this.buttonClose.Name = "buttonClose";
 			this.buttonClose.Size = new System.Drawing.Size(90, 23);
 			this.buttonClose.TabIndex = 1;
@@ -64,7 +64,7 @@ namespace NEO_Converter
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.CancelButton = this.buttonClose;
-			this.ClientSize = new System.Drawing.Size(454, 210);
+			this.ClientSize = new System.Drawing.Size(454, 140);
 			this.Controls.Add(this.labelCaution);
 			this.Controls.Add(this.buttonClose);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
