@@ -239,8 +239,8 @@ namespace NEO_Converter
 
 			// 変換元フォルダ名を表示
 			string str = (string)RegistryTool.GetProfileObject("Config", "SourceFolder", null);
-			// A missing or empty registry value falls back to My Documents.
-			if( string.IsNullOrEmpty( str ) )
+			// A missing or empty registry value, or a saved folder that no longer exists, falls back to My Documents.
+			if( string.IsNullOrEmpty( str ) || !System.IO.Directory.Exists( str ) )
 			{
 				str = Environment.GetFolderPath( Environment.SpecialFolder.MyDocuments );
 			}
@@ -580,64 +580,70 @@ namespace NEO_Converter
 				rct1.Y + rct1.Height/2 - rct2.Height/2);
 			waitingDlg.Show();
 
-			int ret;
-			for(int i=0; i<this.checkedFileList.Items.Count; i++)
+			try
 			{
-				// 中断したら抜ける
-				if(waitingDlg.IsAborting)
+				int ret;
+				for(int i=0; i<this.checkedFileList.Items.Count; i++)
 				{
-					break;
-				}
-
-				// チェックされた文書は
-				if(this.checkedFileList.GetItemChecked(i))
-				{
-					waitingDlg.FileName = "「"+(string)this.checkedFileList.Items[i]+"」";
-					// Conversion runs on the UI thread. DoEvents lets the waiting dialog repaint
-					// and its abort button respond between files.
-					Application.DoEvents();
-					ret = ConvertFile( (string)this.checkedFileList.Items[i], document );
-
-					// 0 is saved, 1 is skipped by the user, 3 is abort and 4 is read or save
-					// failure. Only 0 counts as converted.
-					if(ret==0)
+					// 中断したら抜ける
+					if(waitingDlg.IsAborting)
 					{
-						// 変換文書のインデックスを格納
-						converted[count++] = i;
-					}
-					else if(ret==3)
-					{
-						// 上書き確認ダイアログで「中止」を選択
-						MessageBox.Show( "変換を中止しました。", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information );
-						// Breaks before PerformStep, so the bar stops short. A user interruption
-						// is instead caught at the top of the next pass.
 						break;
 					}
 
-					// Steps for every checked file that was tried, including failures and skips,
-					// so the bar reaches the num counted above.
-					waitingDlg.PerformStep();
+					// チェックされた文書は
+					if(this.checkedFileList.GetItemChecked(i))
+					{
+						waitingDlg.FileName = "「"+(string)this.checkedFileList.Items[i]+"」";
+						// Conversion runs on the UI thread. DoEvents lets the waiting dialog repaint
+						// and its abort button respond between files.
+						Application.DoEvents();
+						ret = ConvertFile( (string)this.checkedFileList.Items[i], document );
+
+						// 0 is saved, 1 is skipped by the user, 3 is abort and 4 is read or save
+						// failure. Only 0 counts as converted.
+						if(ret==0)
+						{
+							// 変換文書のインデックスを格納
+							converted[count++] = i;
+						}
+						else if(ret==3)
+						{
+							// 上書き確認ダイアログで「中止」を選択
+							MessageBox.Show( "変換を中止しました。", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information );
+							// Breaks before PerformStep, so the bar stops short. A user interruption
+							// is instead caught at the top of the next pass.
+							break;
+						}
+
+						// Steps for every checked file that was tried, including failures and skips,
+						// so the bar reaches the num counted above.
+						waitingDlg.PerformStep();
+					}
 				}
 			}
-			// 変換文書の配列数を調整
-			System.Array.Resize<int>(ref converted, count);
+			finally
+			{
+				// 変換文書の配列数を調整
+				System.Array.Resize<int>(ref converted, count);
 
-			if(waitingDlg.DialogResult == DialogResult.Abort)
-			{
-				// 中断
-				waitingDlg.FileName = "変換を中断しました。";
+				if(waitingDlg.DialogResult == DialogResult.Abort)
+				{
+					// 中断
+					waitingDlg.FileName = "変換を中断しました。";
+				}
+				else
+				{
+					waitingDlg.FileName = "変換を完了しました。";
+				}
+				Application.DoEvents();
+				// Keeps the final status text on screen briefly before the dialog closes.
+				System.Threading.Thread.Sleep( 100 );
+				// Activates the main form before closing its owned dialog so focus returns to it.
+				Activate();
+				waitingDlg.Close();
+				this.Enabled = true;
 			}
-			else
-			{
-				waitingDlg.FileName = "変換を完了しました。";
-			}
-			Application.DoEvents();
-			// Keeps the final status text on screen briefly before the dialog closes.
-			System.Threading.Thread.Sleep( 100 );
-			// Activates the main form before closing its owned dialog so focus returns to it.
-			Activate();
-			waitingDlg.Close();
-			this.Enabled = true;
 		}
 
 		//文書を読んで保存する
@@ -670,18 +676,22 @@ namespace NEO_Converter
 				// データを受け取る準備
 				int size = ret;
 				IntPtr ptrData = System.Runtime.InteropServices.Marshal.AllocHGlobal(size);
-
-				// データを読み込む
-				int dataSize = Win32.GetPstyleData(	pathName, size, ptrData );
-
-				if(size==dataSize)
+				try
 				{
-					// 変換
-					result = ConvertFile(	ptrData, dataSize, fileName, page );
-				}
+					// データを読み込む
+					int dataSize = Win32.GetPstyleData(	pathName, size, ptrData );
 
-				// メモリ解放
-				System.Runtime.InteropServices.Marshal.FreeHGlobal(ptrData);
+					if(size==dataSize)
+					{
+						// 変換
+						result = ConvertFile(	ptrData, dataSize, fileName, page );
+					}
+				}
+				finally
+				{
+					// メモリ解放
+					System.Runtime.InteropServices.Marshal.FreeHGlobal(ptrData);
+				}
 			}
 
 			// 変換できなかった場合はエラー(4)
@@ -768,6 +778,12 @@ namespace NEO_Converter
 				// データブロック
 				Win32.DataBlock dataBlock = (Win32.DataBlock)System.Runtime.InteropServices.Marshal.PtrToStructure(
 						new IntPtr(_dataTop + dataOffset), typeof(Win32.DataBlock));
+				// A size of zero or less would not move past this block, so the file counts as damaged.
+				if( dataBlock.DataSize <= 0 )
+				{
+					result = false;
+					break;
+				}
 
 				// パーツのデータを取得する
 				long offset = dataOffset + System.Runtime.InteropServices.Marshal.SizeOf(dataBlock);
@@ -841,6 +857,7 @@ namespace NEO_Converter
 				dlg.Update( fileName );
 				dlg.ShowDialog();
 				mode=dlg.Mode;
+				dlg.Dispose();
 				// Any other mode falls through and saves. Mode 2 also turns off the prompt for the
 				// rest of the run.
 				if(mode==1 || mode==3) // キャンセル(Cancel) または 中止(Abort)
@@ -1751,7 +1768,7 @@ namespace NEO_Converter
 			offset += System.Runtime.InteropServices.Marshal.SizeOf(wmfObjData);
 
 			GrapeSystems.Core.Common.ImageSource source = MakeImageSourceFromWmfData(wmfObjData, offset);
-			if(null==source){ return false; }
+			if(null==source){ parts.Dispose(); return false; }
 
 			// WMFパーツの項目を設定する
 			// バウンド

@@ -24,4 +24,13 @@ public class StartTest
 			Assert.False(Tool.Get<Button>(form, "buttonCheckedAll").Enabled);
 		}
 	}
+
+	[Fact]
+	public void ASavedSourceFolderThatIsGoneFallsBackToMyDocuments()
+	{
+		using (Form1 form = Tool.NewForm(Path.Combine(Tool.NewFolder(), "gone"), Tool.NewFolder()))
+		{
+			Assert.Equal(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), Tool.Get<Label>(form, "sourceFolderName").Text);
+		}
+	}
 }
