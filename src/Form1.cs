@@ -974,7 +974,7 @@ namespace NEO_Converter
 					polygon.Shape = objData.FigDeco.Shape.PolyType==0 ? GrapeSystems.Core.Parts.Figures.PolygonShape.Star :GrapeSystems.Core.Parts.Figures.PolygonShape.Regular;
 
 					// 角数
-					polygon.Corner = (int)objData.FigDeco.Shape.PolyNum;
+					polygon.Corner = objData.FigDeco.Shape.PolyNum;
 
 					// 長径短径比
 					polygon.Ratio = objData.FigDeco.Shape.PolyRatio;
@@ -1193,8 +1193,8 @@ namespace NEO_Converter
 			}
 
 			// 横方向拡大率
-			double dY = (double)textObjData.TextEdit.StyleTbl.Font.Width / (double)textObjData.TextEdit.StyleTbl.Font.Height;
-			font.StretchX = dY * 100;
+			double dX = (double)textObjData.TextEdit.StyleTbl.Font.Width / textObjData.TextEdit.StyleTbl.Font.Height;
+			font.StretchX = dX * 100;
 
 			// 縦方向拡大率
 			font.StretchY = 100.0;
@@ -1387,7 +1387,7 @@ namespace NEO_Converter
 			TypeAlign parts = new TypeAlign();
 
 			// テキスト
-			string text; text = typalObjData.ObjTypal.TextData.TextBuff;
+			string text = typalObjData.ObjTypal.TextData.TextBuff;
 
 			// パーツにフォント属性を設定
 			TextFont font=parts.Font;
@@ -1807,7 +1807,7 @@ namespace NEO_Converter
 			header.Inch=wmfObjData.ObjWmf.UnitWMF;
 
 			// バッファサイズを取得
-			if( !IsInData( offset, (long)wmfObjData.ObjWmf.BytesWMF ) ){ return null; }
+			if( !IsInData( offset, wmfObjData.ObjWmf.BytesWMF ) ){ return null; }
 			byte[] byteArray = new Byte[wmfObjData.ObjWmf.BytesWMF];
 
 			// バッファにコピー
@@ -2017,7 +2017,7 @@ namespace NEO_Converter
 			}
 
 			// 反転データ
-			switch( (int)(objBase.TurnFlag & 0x03) )
+			switch( objBase.TurnFlag & 0x03 )
 			{
 				case 1: // 上下
 					flipType=FlipType.Vertical;
@@ -2222,7 +2222,7 @@ namespace NEO_Converter
 			{
 				int iPos = 0;
 				GrapeSystems.Core.Common.Color color = GetGradColor(fill.Grad, i, out iPos);
-				GrapeSystems.Core.Common.GradientColor grad = new GradientColor(color,(double)iPos);
+				GrapeSystems.Core.Common.GradientColor grad = new GradientColor(color,iPos);
 				gradientColor[i] = grad;
 			}
 
