@@ -5,7 +5,7 @@ using GrapeSystems.Pstyle.Parts.Text;
 using NEO_Converter;
 using Xunit;
 
-public class SlipTest
+public class ArcAndLineBreakTest
 {
 	[Fact]
 	public void PieAndChordAreClosedAndFilledAndArcIsOpen()

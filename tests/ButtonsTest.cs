@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using NEO_Converter;
 using Xunit;
 
-public class JobsTest
+public class ButtonsTest
 {
 	static Form1 FormWithTwoFiles(out string source)
 	{
